@@ -56,13 +56,11 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T location)
+        public GeoPosition(T location)
         {
-            Timestamp = timestamp;
             Location = location;
         }
 
-        public DateTimeOffset Timestamp { get; private set; }
         public T Location { get; private set; }
     }
 
@@ -123,7 +121,7 @@ namespace System.Device.Location
                 {
                     Report(GeoPositionStatus.Ready);
                     if (started && PositionChanged != null)
-                        PositionChanged(this, new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, PhoneDevice.Fix)));
+                        PositionChanged(this, new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(PhoneDevice.Fix)));
                 }
             });
         }

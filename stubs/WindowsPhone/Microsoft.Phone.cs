@@ -38,8 +38,7 @@ namespace Microsoft.Phone.Controls
     /// </summary>
     public class PhoneApplicationFrame : ContentControl
     {
-        readonly Stack<Tuple<PhoneApplicationPage, Uri>> backStack = new Stack<Tuple<PhoneApplicationPage, Uri>>();
-        Uri current;
+        readonly Stack<PhoneApplicationPage> backStack = new Stack<PhoneApplicationPage>();
 
         public PhoneApplicationFrame()
         {
@@ -72,32 +71,30 @@ namespace Microsoft.Phone.Controls
             catch (Exception exception)
             {
                 if (NavigationFailed != null)
-                    NavigationFailed(this, new NavigationFailedEventArgs(source, exception));
+                    NavigationFailed(this, new NavigationFailedEventArgs(exception));
                 throw;
             }
             page.NavigationContext = new NavigationContext(parts.Length > 1 ? parts[1] : string.Empty);
             if (Content is PhoneApplicationPage shown)
-                backStack.Push(Tuple.Create(shown, current));
-            Show(page, source, NavigationMode.New);
+                backStack.Push(shown);
+            Show(page, NavigationMode.New);
             return true;
         }
 
         public void GoBack()
         {
-            var previous = backStack.Pop();
-            Show(previous.Item1, previous.Item2, NavigationMode.Back);
+            Show(backStack.Pop(), NavigationMode.Back);
         }
 
         /// <summary>
         /// As on the phone: the page left hears OnNavigatedFrom, the new one OnNavigatedTo, then Loaded.
         /// </summary>
-        void Show(PhoneApplicationPage page, Uri uri, NavigationMode mode)
+        void Show(PhoneApplicationPage page, NavigationMode mode)
         {
-            var e = new NavigationEventArgs(page, uri, mode);
+            var e = new NavigationEventArgs(mode);
             if (Content is PhoneApplicationPage left)
                 left.OnNavigatedFrom(e);
             Content = page;
-            current = uri;
             page.NavigationService = new NavigationService(this);
             page.OnNavigatedTo(e);
             if (Navigated != null)
@@ -112,7 +109,6 @@ namespace Microsoft.Phone.Controls
 
     public class Panorama : ItemsControl
     {
-        public object Title { get; set; }
     }
 
     public class PanoramaItem : ContentControl
@@ -217,10 +213,6 @@ namespace Microsoft.Phone.Controls.Maps
 
     public class AerialMode : MapMode
     {
-        public AerialMode()
-        {
-        }
-
         public AerialMode(bool labels)
         {
         }

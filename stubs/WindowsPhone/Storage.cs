@@ -71,7 +71,6 @@ namespace System.Data.Linq.Mapping
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class TableAttribute : Attribute
     {
-        public string Name { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -85,12 +84,9 @@ namespace System.Data.Linq
 {
     public class DuplicateKeyException : InvalidOperationException
     {
-        public DuplicateKeyException(object duplicate) : base("A row with this primary key is already stored.")
+        public DuplicateKeyException() : base("A row with this primary key is already stored.")
         {
-            Object = duplicate;
         }
-
-        public object Object { get; private set; }
     }
 
     internal interface ITable
@@ -164,7 +160,7 @@ namespace System.Data.Linq
         readonly List<TEntity> deletes = new List<TEntity>();
         readonly IQueryable<TEntity> query;
         readonly PropertyInfo key = typeof(TEntity).GetProperties().First(p => p.GetCustomAttribute<Mapping.ColumnAttribute>()?.IsPrimaryKey == true);
-        readonly string name = typeof(TEntity).GetCustomAttribute<Mapping.TableAttribute>()?.Name ?? typeof(TEntity).Name;
+        readonly string name = typeof(TEntity).Name;
 
         Table()
         {
@@ -219,7 +215,7 @@ namespace System.Data.Linq
             foreach (TEntity entity in inserts)
             {
                 if (stored.Any(row => Equals(key.GetValue(entity), key.GetValue(row))))
-                    throw new DuplicateKeyException(entity);
+                    throw new DuplicateKeyException();
                 stored.Add(entity);
             }
             database[name] = JsonSerializer.SerializeToNode(stored);

@@ -260,27 +260,21 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode mode)
+        public NavigationEventArgs(NavigationMode mode)
         {
-            Content = content;
-            Uri = uri;
             NavigationMode = mode;
         }
 
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
         public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        public NavigationFailedEventArgs(Exception exception)
         {
-            Uri = uri;
             Exception = exception;
         }
 
-        public Uri Uri { get; private set; }
         public Exception Exception { get; private set; }
     }
 

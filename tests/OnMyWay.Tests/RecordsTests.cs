@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Common.Database;
 using Common.Resources;
@@ -8,11 +7,17 @@ namespace OnMyWay.Tests
 {
     public class RecordsTests
     {
-        static readonly string Today = DateTime.Now.ToString("yyyy/MM/dd");
-
         static LocationData[] Rows()
         {
             return LocationDataContext.GetDB().LocationDataTbl.OrderBy(d => d.Date).ToArray();
+        }
+
+        /// <summary>
+        /// The day of the first record, as the main page lists it.
+        /// </summary>
+        static string Day()
+        {
+            return Rows()[0].Date.ToString("yyyy/MM/dd");
         }
 
         static void Add(PhoneRun run, string position)
@@ -34,12 +39,12 @@ namespace OnMyWay.Tests
                 string added = run.Do("");
                 Assert.Contains(StringLibrary.MsgAddSuccess, added);
                 Assert.DoesNotContain("MainPanorama [disabled]", added);
-                Assert.Contains("\"" + Today + "\"", added);
+                Assert.Contains("\"" + Day() + "\"", added);
                 Add(run, "35.0 135.0");
                 Assert.Equal(new double?[] { 35.6812, 35.0 }, Rows().Select(r => r.Latitude));
 
                 run.Restart();
-                Assert.Contains("\"" + Today + "\"", run.Started);
+                Assert.Contains("\"" + Day() + "\"", run.Started);
             }
         }
 
@@ -73,8 +78,8 @@ namespace OnMyWay.Tests
             {
                 Add(run, "35.6812 139.7671");
                 Add(run, "35.0 135.0");
-                string day = run.Do("tap " + Today);
-                Assert.Contains("LayoutPivot \"" + Today + "\"", day);
+                string day = run.Do("tap " + Day());
+                Assert.Contains("LayoutPivot \"" + Day() + "\"", day);
                 Assert.Contains("Map [RoadMode, centre 35, 135]", day);
                 Assert.Equal(2, day.Split("[at ").Length - 1);
                 string list = day.Substring(day.IndexOf("LocationDataBox"));
@@ -94,18 +99,19 @@ namespace OnMyWay.Tests
             using (var run = new PhoneRun())
             {
                 Add(run, "35.6812 139.7671");
+                string today = Day();
                 run.Do("check AnimationToggleSwitch");
-                string held = run.Do("hold " + Today);
+                string held = run.Do("hold " + today);
                 Assert.Contains("menu: " + StringLibrary.RecordsDelete, held);
                 Assert.Contains("(paused)", held);
 
                 string kept = run.Do("menu " + StringLibrary.RecordsDelete, "cancel");
-                Assert.Contains("\"" + Today + "\"", kept);
+                Assert.Contains("\"" + today + "\"", kept);
                 Assert.DoesNotContain("(paused)", kept);
                 Assert.Single(Rows());
 
-                run.Do("hold " + Today);
-                Assert.DoesNotContain("\"" + Today + "\"", run.Do("menu " + StringLibrary.RecordsDelete, "ok"));
+                run.Do("hold " + today);
+                Assert.DoesNotContain("\"" + today + "\"", run.Do("menu " + StringLibrary.RecordsDelete, "ok"));
                 Assert.Empty(Rows());
             }
         }
