@@ -205,22 +205,32 @@ namespace System.Data.Linq
         void ITable.Load(JsonObject database)
         {
             rows.Clear();
-            rows.AddRange(database[name]?.Deserialize<List<TEntity>>() ?? new List<TEntity>());
+            rows.AddRange(Stored(database));
         }
 
         void ITable.Submit(JsonObject database)
         {
-            List<TEntity> stored = database[name]?.Deserialize<List<TEntity>>() ?? new List<TEntity>();
-            stored.RemoveAll(row => deletes.Any(d => Equals(key.GetValue(d), key.GetValue(row))));
+            List<TEntity> stored = Stored(database);
+            stored.RemoveAll(row => deletes.Any(d => SameKey(d, row)));
             foreach (TEntity entity in inserts)
             {
-                if (stored.Any(row => Equals(key.GetValue(entity), key.GetValue(row))))
+                if (stored.Any(row => SameKey(entity, row)))
                     throw new DuplicateKeyException();
                 stored.Add(entity);
             }
             database[name] = JsonSerializer.SerializeToNode(stored);
             inserts.Clear();
             deletes.Clear();
+        }
+
+        List<TEntity> Stored(JsonObject database)
+        {
+            return database[name]?.Deserialize<List<TEntity>>() ?? new List<TEntity>();
+        }
+
+        bool SameKey(TEntity a, TEntity b)
+        {
+            return Equals(key.GetValue(a), key.GetValue(b));
         }
     }
 }
