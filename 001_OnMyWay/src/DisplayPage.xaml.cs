@@ -112,7 +112,12 @@ namespace OnMyWay
             this.MapItemsControl.ItemsSource = listDisPlays;
 
             //show the last node
-            this.Map.Center = listDisPlays.LastOrDefault().Location;
+            DisplayLocation lastDisplay = listDisPlays.LastOrDefault();
+            // A day with no rows has no pushpin, and the map keeps its centre.
+            if (lastDisplay != null)
+            {
+                this.Map.Center = lastDisplay.Location;
+            }
 
             //mode?
             if (Map.Mode is AerialMode)

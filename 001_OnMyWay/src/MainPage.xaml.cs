@@ -115,12 +115,12 @@ namespace OnMyWay
         /// </summary>
         void InitData()
         {
-            // This context is never disposed here, unlike the ones in the position and delete
-            // handlers.
             LocationDataContext db = LocationDataContext.GetDB();
 
             //Dateでソートしたデータ
             var sortdatas = (from d in db.LocationDataTbl orderby d.Date ascending select d).ToList();
+            // The rows are materialised by ToList, so the context is released before they are read.
+            db.Dispose();
 
             //表示用データ
             List<string> showList = new List<string>();

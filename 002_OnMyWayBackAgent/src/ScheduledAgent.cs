@@ -87,8 +87,10 @@ namespace OnMyWayBackAgent
                     toast.Title = DateTime.Now.ToShortTimeString();
                     toast.Show();
                 }
-                // Disabled ends the run at once without stopping the service; no position will
-                // arrive, and waiting would only hold the agent open until the system kills it.
+                // Disabled ends the run at once; no position will arrive, and waiting would only
+                // hold the agent open until the system kills it. The service is stopped first, as
+                // after a fix, so no later event stores a row or completes the run again.
+                locationService.Stop();
                 NotifyComplete();
             }
             else if (e.Status == GeoPositionStatus.NoData)
@@ -101,6 +103,7 @@ namespace OnMyWayBackAgent
                     toast.Title = DateTime.Now.ToShortTimeString();
                     toast.Show();
                 }
+                locationService.Stop();
                 NotifyComplete();
             }
         }

@@ -20,8 +20,8 @@ namespace Common
                 // Handlers are captured when the watcher is created, so assign StatusChanged and
                 // PositionChanged before the first Start; later reassignment has no effect until
                 // Stop.
-                watcher.StatusChanged += new EventHandler<GeoPositionStatusChangedEventArgs>(StatusChanged);
-                watcher.PositionChanged += new EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>>(PositionChanged);
+                watcher.StatusChanged += StatusChanged;
+                watcher.PositionChanged += PositionChanged;
             }
             watcher.Start();
         }
@@ -31,6 +31,7 @@ namespace Common
             if (watcher != null)
             {
                 watcher.Stop();
+                watcher.Dispose();
                 // Dropping the watcher means the next Start builds a new one and rebinds the
                 // current handlers.
                 watcher = null;

@@ -87,7 +87,7 @@ namespace System.Device.Location
     /// <summary>
     /// Reads the device's GPS once started; its events come through the dispatcher, never inside Start.
     /// </summary>
-    public class GeoCoordinateWatcher
+    public class GeoCoordinateWatcher : IDisposable
     {
         bool started;
 
@@ -129,6 +129,16 @@ namespace System.Device.Location
         public void Stop()
         {
             started = false;
+        }
+
+        /// <summary>
+        /// Stops the watcher and lets go of its handlers.
+        /// </summary>
+        public void Dispose()
+        {
+            Stop();
+            StatusChanged = null;
+            PositionChanged = null;
         }
 
         void Report(GeoPositionStatus status)

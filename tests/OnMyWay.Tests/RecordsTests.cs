@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Windows;
 using Common.Database;
 using Common.Resources;
 using Xunit;
@@ -90,6 +92,13 @@ namespace OnMyWay.Tests
                 Assert.Contains("Map [AerialMode,", run.Do("check AerialMode"));
                 Assert.Contains("Map [RoadMode,", run.Do("check RoadMode"));
                 Assert.StartsWith("== MainPage ==", run.Do("back"));
+
+                // A day with no rows opens empty, with no pushpin.
+                string before = Rows()[0].Date.AddDays(-1).ToString("yyyy/MM/dd");
+                ((App)Application.Current).RootFrame.Navigate(new Uri("/DisplayPage.xaml?ParamDate=" + before, UriKind.Relative));
+                string empty = run.Do("");
+                Assert.Contains("LayoutPivot \"" + before + "\"", empty);
+                Assert.DoesNotContain("[at ", empty);
             }
         }
 
