@@ -23,16 +23,16 @@ namespace OnMyWay
         //定期的な代理作業
         PeriodicTask periodicTask = null;
         //トグルスイッチのイベント
-        bool ToggleSwitchEvents;
+        bool ignoreToggleSwitchEvents;
         //位置情報サービス
         LocationService locationService = null;
 
         // コンストラクター
         public MainPage()
         {
-            // The Loaded handler clears ToggleSwitchEvents, so until then every switch handler
-            // returns early and the IsChecked values set in OnNavigatedTo do not reschedule the
-            // agent or rewrite the settings.
+            // The Loaded handler clears ignoreToggleSwitchEvents, so until then every switch
+            // handler returns early and the IsChecked values set in OnNavigatedTo do not
+            // reschedule the agent or rewrite the settings.
             InitializeComponent();
         }
 
@@ -46,7 +46,7 @@ namespace OnMyWay
             if (e.NavigationMode == System.Windows.Navigation.NavigationMode.New)
             {
                 //各トグルスイッチョイベント無効にする
-                ToggleSwitchEvents = true;
+                ignoreToggleSwitchEvents = true;
                 //代理作業の検索
                 var Task = ScheduledActionService.Find(periodicTaskName) as PeriodicTask;
                 // A task that exists but is not scheduled counts as off, so the location switch
@@ -107,7 +107,7 @@ namespace OnMyWay
         private void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
             //各トグルスイッチョイベント有効にする
-            ToggleSwitchEvents = false;
+            ignoreToggleSwitchEvents = false;
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace OnMyWay
         {
             // Skipped while the page is restoring switch states, so setting IsChecked in code does
             // not recreate the agent.
-            if (ToggleSwitchEvents)
+            if (ignoreToggleSwitchEvents)
             {
                 return;
             }
@@ -453,7 +453,7 @@ namespace OnMyWay
         /// <param name="e"></param>
         private void ToggleSwitch_Unchecked(object sender, RoutedEventArgs e)
         {
-            if (ToggleSwitchEvents)
+            if (ignoreToggleSwitchEvents)
             {
                 return;
             }
@@ -490,7 +490,7 @@ namespace OnMyWay
         {
             // Only user changes reach the stored setting; restores done in OnNavigatedTo are
             // skipped.
-            if (ToggleSwitchEvents)
+            if (ignoreToggleSwitchEvents)
             {
                 return;
             }
@@ -506,7 +506,7 @@ namespace OnMyWay
         /// <param name="e"></param>
         private void NotifyToggleSwitch_Unchecked(object sender, RoutedEventArgs e)
         {
-            if (ToggleSwitchEvents)
+            if (ignoreToggleSwitchEvents)
             {
                 return;
             }
@@ -523,7 +523,7 @@ namespace OnMyWay
         private void AnimationToggleSwitch_Checked(object sender, RoutedEventArgs e)
         {
             // Only user changes are saved; the restore in OnNavigatedTo is skipped by the flag.
-            if (ToggleSwitchEvents)
+            if (ignoreToggleSwitchEvents)
             {
                 return;
             }
@@ -541,7 +541,7 @@ namespace OnMyWay
         /// <param name="e"></param>
         private void AnimationToggleSwitch_Unchecked(object sender, RoutedEventArgs e)
         {
-            if (ToggleSwitchEvents)
+            if (ignoreToggleSwitchEvents)
             {
                 return;
             }
