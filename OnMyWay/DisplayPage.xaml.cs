@@ -95,7 +95,7 @@ namespace OnMyWay
         private void InitMap(List<LocationData> datas)
         {
             // Latitude and Longitude are nullable; a row without a value throws on .Value.
-            List<DisplayLocation> listDisPlays = new List<DisplayLocation>();
+            List<DisplayLocation> listDisplays = new List<DisplayLocation>();
             foreach (var item in datas)
             {
                 //Pushpinのデータを作る
@@ -106,13 +106,13 @@ namespace OnMyWay
                 };
 
                 //リストに連結する
-                listDisPlays.Add(displayLocation);
+                listDisplays.Add(displayLocation);
             }
             //アイテムのソールを連結させる
-            this.MapItemsControl.ItemsSource = listDisPlays;
+            this.MapItemsControl.ItemsSource = listDisplays;
 
             //show the last node
-            DisplayLocation lastDisplay = listDisPlays.LastOrDefault();
+            DisplayLocation lastDisplay = listDisplays.LastOrDefault();
             // A day with no rows has no pushpin, and the map keeps its centre.
             if (lastDisplay != null)
             {

@@ -158,8 +158,8 @@ namespace OnMyWay
         {
             // The watcher starts only after the user confirms with OK; Cancel leaves everything
             // unchanged.
-            MessageBoxResult mgs = MessageBox.Show(StringLibrary.MsgAdd, string.Empty, MessageBoxButton.OKCancel);
-            if (mgs == MessageBoxResult.OK)
+            MessageBoxResult result = MessageBox.Show(StringLibrary.MsgAdd, string.Empty, MessageBoxButton.OKCancel);
+            if (result == MessageBoxResult.OK)
             {
                 StartGeoCoordinateWatcher();
             }
@@ -302,8 +302,8 @@ namespace OnMyWay
         /// <param name="e"></param>
         private void Delete_MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult mgs = MessageBox.Show(StringLibrary.MsgDelete, string.Empty, MessageBoxButton.OKCancel);
-            if (mgs == MessageBoxResult.OK)
+            MessageBoxResult result = MessageBox.Show(StringLibrary.MsgDelete, string.Empty, MessageBoxButton.OKCancel);
+            if (result == MessageBoxResult.OK)
             {
                 //Postionを取得する
                 MenuItem item = sender as MenuItem;
